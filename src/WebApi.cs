@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Security;
@@ -23,7 +24,7 @@ namespace EmailManager
                 try
                 {
                     //Request web source code
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://www.portal.example/api/login.php");
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["portal"] + "/api/login.php");
                     request.CookieContainer = new CookieContainer();
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.Method = "POST";
@@ -115,7 +116,7 @@ namespace EmailManager
                 try
                 {
                     //Request web source code
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://www.portal.example/api/logout.php");
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["portal"] + "/api/logout.php");
                     request.CookieContainer = new CookieContainer();
                     request.CookieContainer = cookies;
                     request.Method = "GET";

@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+namespace EmailManager
+{
+  public class ObservableObject : INotifyPropertyChanged
+  {
+    public event PropertyChangedEventHandler PropertyChanged;
+  }
+}

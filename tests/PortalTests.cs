@@ -1,4 +1,6 @@
 using System.Configuration;
+using System.Security.Cryptography;
+using System.Text;
 using EmailManager;
 using Microsoft.Win32;
 using Xunit;
@@ -22,7 +24,8 @@ namespace EmailManager.Tests
                 Assert.Equal(-1, travel.Login(new WebApi(), "demo", "wrong", "test"));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(EmailClient.travelKey));
                 Assert.Equal(0, travel.Login(new WebApi(), "demo", "demo123", "test"));
-                Assert.Equal("demo123", Registry.CurrentUser.OpenSubKey(EmailClient.travelKey).GetValue("PassWord"));
+                var saved = (byte[])Registry.CurrentUser.OpenSubKey(EmailClient.travelKey).GetValue("PassWord");
+                Assert.Equal("demo123", Encoding.UTF8.GetString(ProtectedData.Unprotect(saved, null, DataProtectionScope.CurrentUser)));
             }
         }
 

@@ -22,10 +22,10 @@ namespace EmailManager
       InitializeComponent();
       this.ContentRendered += new EventHandler(MainWindow_ContentRendered);
       this.Loaded += new RoutedEventHandler(MainWindow_Loaded);
-      Process[] processCount = Process.GetProcessesByName
+      Process[] processes = Process.GetProcessesByName
       (Process.GetCurrentProcess().ProcessName);
       StateChanged += Window_StateChanged;
-      foreach (Process processDup in processCount)
+      foreach (Process processDup in processes)
       {
         if (processDup.Id != Process.GetCurrentProcess().Id)
         {
@@ -33,7 +33,6 @@ namespace EmailManager
         }
       }
       ErrorHandler err = new ErrorHandler();
-      WindowsRegistry registry = new WindowsRegistry();
 
       try
       {
@@ -69,10 +68,9 @@ namespace EmailManager
       if (rc != 0)
       {
         travel.ShowLoginScreen();
-        var window = Application.Current.MainWindow as MainWindow;
-        if (window.logonRC != 0)
+        if (logonRC != 0)
         {
-          switch (window.logonRC)
+          switch (logonRC)
           {
             case -2:
               MessageBox.Show(Application.Current.FindResource("geenInternet").ToString());// error geen internet

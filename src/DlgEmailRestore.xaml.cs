@@ -99,14 +99,13 @@ namespace EmailManager
 
         private void Terugzetten_OnClick(object sender, RoutedEventArgs e)
         {
-            WindowsRegistry outReg = new WindowsRegistry();
             bool isChecked = false;
 
             bvmRoot = (EmailAccountsVM)DataContext;
 
-            bool status0 = false;
-            bool status2 = false;
-            bool devWarning = false;
+            bool restored = false;
+            bool otherInstallation = false;
+            bool noBackup = false;
             bool toAdvanced = false;
 
             for (int i = 0; i < bvmRoot.emailAccounts.Count; i++)
@@ -116,12 +115,12 @@ namespace EmailManager
                     isChecked = true;
                     int rc = ec.RestoreEmail(actClient, ec.clientVersion, ec.fullKeyOutlook + "\\" + bvmRoot.emailAccounts[i].SubKey, ec.fullKeyTravel + "\\" + bvmRoot.emailAccounts[i].SubKey, "DlgEmailRestore->Terugzetten_OnClick(1)");
                     if (rc == 0)                 // Read from backup and write to Outlook successfully
-                        status0 = true;
+                        restored = true;
 
                     else if (rc == -1)           // Different SMTP installation in backup from Outlook
-                        status2 = true;
+                        otherInstallation = true;
                     else if (rc == -2)           // No backup
-                        devWarning = true;
+                        noBackup = true;
                 }
             }
 
@@ -131,12 +130,12 @@ namespace EmailManager
                 return;
             }
 
-            if (devWarning && !status0 && !status2)
+            if (noBackup && !restored && !otherInstallation)
             {
                 MessageBox.Show(Application.Current.FindResource("geenBackup").ToString().Replace("NEWLINE", "\n"));
                 toAdvanced = true;
             }
-            else if (status2)
+            else if (otherInstallation)
             {
                 MessageBox.Show(Application.Current.FindResource("errorOnbekendInst").ToString());
                 toAdvanced = true;
@@ -166,21 +165,15 @@ namespace EmailManager
             bvmRoot = (EmailAccountsVM)DataContext;
 
             WindowsRegistry outReg = new WindowsRegistry();
-            ErrorHandler EH = new ErrorHandler();
 
-            object ecV;
-
-            foreach (var outSubKeys in outReg.Reg_IterateSubKeys(RegistryHive.CurrentUser, RegistryView.Default, ec.fullKeyOutlook))
+            foreach (var name in outReg.Reg_IterateSubKeys(RegistryHive.CurrentUser, RegistryView.Default, ec.fullKeyOutlook))
             {
-                string name = outSubKeys;
                 string fullKeyName = ec.fullKeyOutlook + "\\" + name;
-                ecV = actClient.GetECValue(ec.clientVersion, fullKeyName, "Email", "DlgEmailRestore->PopulateEmailAccounts(1)");
+                string Email = actClient.GetECValue(ec.clientVersion, fullKeyName, "Email", "DlgEmailRestore->PopulateEmailAccounts(1)");
 
-                if ((string)ecV != "")
+                if (Email != "")
                 {
-                    string Email = (string)ecV;
-                    ecV = actClient.GetECValue(ec.clientVersion, fullKeyName, "Out_Server", "DlgEmailRestore->PopulateEmailAccounts(2)");
-                    string Out_Server = (string)ecV;
+                    string Out_Server = actClient.GetECValue(ec.clientVersion, fullKeyName, "Out_Server", "DlgEmailRestore->PopulateEmailAccounts(2)");
                     string Color = "Gray";
                     bool IsEnabled = false;
                     bool IsChecked = false;

@@ -117,7 +117,6 @@ namespace EmailManager
                 {
                     //Request web source code
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["portal"] + "/api/logout.php");
-                    request.CookieContainer = new CookieContainer();
                     request.CookieContainer = cookies;
                     request.Method = "GET";
                     request.ContentType = "application/x-www-form-urlencoded";
@@ -192,7 +191,6 @@ namespace EmailManager
                 {
                     //Request web source code
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                    request.CookieContainer = new CookieContainer();
                     request.CookieContainer = cookies;
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.Method = method;

@@ -15,12 +15,14 @@ namespace EmailManager
     [DllImport("user32.dll")]
     static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
 
-    // restore and activate the main window (SW_SHOWNORMAL = 1) when a dialog closes
+    private const int SW_SHOWNORMAL = 1;
+
+    // restore and activate the main window when a dialog closes
     public static void BackToMain()
     {
       var handle = FindWindow(null, "E-mail Manager");
       if (handle != IntPtr.Zero)
-        ShowWindow(handle, 1);
+        ShowWindow(handle, SW_SHOWNORMAL);
     }
   }
 }
